@@ -1,0 +1,39 @@
+const test = require('node:test');
+const assert = require('node:assert');
+const { execFileSync } = require('child_process');
+const { promisify } = require('util');
+const path = require('path');
+const printer = require('../printer');
+
+const NAME = 'MITSUBISHI CP70D Series(USB)';
+const image = path.join(__dirname, 'image.png');
+const call = (method, input = null) => promisify(printer[method])(input);
+
+test('list contains the photo printer', async () => {
+  assert.ok((await call('list')).includes(NAME));
+});
+
+test('info gives the printer queue', async () => {
+  assert.strictEqual((await call('info')).Name, NAME);
+});
+
+test('print gives back the document GUID', async () => {
+  assert.match(await call('print', { filename: image, copies: 2 }), /^[0-9a-f]{8}-([0-9a-f]{4}-){3}[0-9a-f]{12}$/);
+});
+
+test('jobs and info show a held job', async (t) => {
+  execFileSync('cupsdisable', [NAME]);
+  t.after(() => execFileSync('cupsenable', [NAME]));
+  await call('print', { filename: image, copies: 1 });
+  const jobs = await call('jobs');
+  assert.ok(jobs.length > 0);
+  assert.ok(jobs[0].Size > 0);
+  assert.strictEqual(jobs[0].Status, 'None');
+  const queue = await call('info');
+  assert.strictEqual(queue.QueueStatus, 'Paused');
+  assert.strictEqual(queue.NumberOfJobs, jobs.length);
+});
+
+test('print of a missing file names the file', async () => {
+  await assert.rejects(call('print', { filename: 'missing.png', copies: 1 }), /missing\.png/);
+});
