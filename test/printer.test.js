@@ -1,4 +1,4 @@
-const test = require('node:test');
+const { test, describe, before, after } = require('node:test');
 const assert = require('node:assert');
 const { execFileSync } = require('child_process');
 const { promisify } = require('util');
@@ -17,21 +17,23 @@ test('info gives the printer queue', async () => {
   assert.strictEqual((await call('info')).Name, NAME);
 });
 
-test('print gives back the document GUID', async () => {
-  assert.match(await call('print', { filename: image, copies: 2 }), /^[0-9a-f]{8}-([0-9a-f]{4}-){3}[0-9a-f]{12}$/);
-});
+describe('with the queue held', () => {
+  before(() => execFileSync('cupsdisable', [NAME]));
+  after(() => execFileSync('cupsenable', [NAME]));
 
-test('jobs and info show a held job', async (t) => {
-  execFileSync('cupsdisable', [NAME]);
-  t.after(() => execFileSync('cupsenable', [NAME]));
-  await call('print', { filename: image, copies: 1 });
-  const jobs = await call('jobs');
-  assert.ok(jobs.length > 0);
-  assert.ok(jobs[0].Size > 0);
-  assert.strictEqual(jobs[0].Status, 'None');
-  const queue = await call('info');
-  assert.strictEqual(queue.QueueStatus, 'Paused');
-  assert.strictEqual(queue.NumberOfJobs, jobs.length);
+  test('print gives back the document GUID', async () => {
+    assert.match(await call('print', { filename: image, copies: 2 }), /^[0-9a-f]{8}-([0-9a-f]{4}-){3}[0-9a-f]{12}$/);
+  });
+
+  test('jobs and info show the printed job', async () => {
+    const jobs = await call('jobs');
+    assert.strictEqual(jobs.length, 1);
+    assert.ok(jobs[0].Size > 0);
+    assert.strictEqual(jobs[0].Status, 'None');
+    const queue = await call('info');
+    assert.strictEqual(queue.QueueStatus, 'Paused');
+    assert.strictEqual(queue.NumberOfJobs, 1);
+  });
 });
 
 test('print of a missing file names the file', async () => {
