@@ -113,8 +113,9 @@ namespace MitsubishiCPD70DW
             };
 
             // Takes the fifth entry of the resolutions list reported by the driver, so the chosen
-            // resolution depends on the driver's ordering and needs at least five entries.
-            printDocument.PrinterSettings.DefaultPageSettings.PrinterResolution = printDocument.PrinterSettings.PrinterResolutions[4];
+            // resolution depends on the driver's ordering and needs at least five entries. It is set on
+            // the document's own page settings, which its pages are printed with.
+            printDocument.DefaultPageSettings.PrinterResolution = printDocument.PrinterSettings.PrinterResolutions[4];
 
             // Create our print event handler. Note images are scaled to a fixed working area of the page
             printDocument.PrintPage += (sender, e) =>

@@ -3,6 +3,7 @@ const assert = require('node:assert');
 const { execFileSync } = require('child_process');
 const { promisify } = require('util');
 const path = require('path');
+const fs = require('fs');
 const printer = require('../printer');
 
 const NAME = 'MITSUBISHI CP70D Series(USB)';
@@ -23,6 +24,13 @@ describe('with the queue held', () => {
 
   test('print gives back the document GUID', async () => {
     assert.match(await call('print', { filename: image, copies: 2 }), /^[0-9a-f]{8}-([0-9a-f]{4}-){3}[0-9a-f]{12}$/);
+  });
+
+  test('print draws the box at the fifth resolution', () => {
+    const spool = '/var/spool/cups/';
+    const file = fs.readdirSync(spool).filter((f) => f.startsWith('d')).sort().pop();
+    // 1864 x 1228 pixels at 2400 dpi, the PPD's fifth resolution, fill 56 x 37 points at the top left
+    assert.match(fs.readFileSync(spool + file, 'latin1'), /%%BoundingBox: 0 803 58 841/);
   });
 
   test('jobs and info show the printed job', async () => {
