@@ -61,10 +61,10 @@ namespace MitsubishiCPD70DW
         // A function returning an array of print jobs on our desired printer
         public async Task<object> Jobs(object printerName)
         {
-                string printer = this.printer;
+            string printer = this.printer;
 
-                // Keep the default printer if printer does not validate
-                if (!(new PrinterSettings() { PrinterName = printer }).IsValid)
+            // Keep the default printer if printer does not validate
+            if (!(new PrinterSettings() { PrinterName = printer }).IsValid)
             {
                 printer = new PrinterSettings().PrinterName;
             }
