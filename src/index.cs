@@ -96,12 +96,10 @@ namespace MitsubishiCPD70DW
         {
             // Unlike Info and Jobs, there is no fallback to the default printer here. The
             // configured name is used as it is.
-            string printer = this.printer;
-
             // Specify printer settings
             PrinterSettings printerSettings = new PrinterSettings()
             {
-                PrinterName = printer,
+                PrinterName = this.printer,
                 Copies = (short)input.copies
             };
 
